@@ -20,10 +20,9 @@ namespace CytaDor
             {
                 //Edit Code Js to deserialize
                 string clientswithoutExport = sr.ReadToEnd().Replace("export const clients = ", "");
-                // Bare key names are wrapped in quotes so the JS object literal parses as JSON.
-                // Any other occurrence of these words, such as "ip" inside a value, gets quoted
-                // too.
-                var cliensWithSub = clientswithoutExport.Replace("subdomain", "\"subdomain\"").Replace("ip", "\"ip\"").Replace("port", "\"port\"").Replace("user", "\"user\"").Replace("password", "\"password\"");
+                // Bare key names, matched with their colon, are wrapped in quotes so the JS object
+                // literal parses as JSON.
+                var cliensWithSub = clientswithoutExport.Replace("subdomain:", "\"subdomain\":").Replace("ip:", "\"ip\":").Replace("port:", "\"port\":").Replace("user:", "\"user\":").Replace("password:", "\"password\":");
                 string d = cliensWithSub.Replace(";", "");
                 
                 Console.WriteLine(d);
