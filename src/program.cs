@@ -20,8 +20,8 @@ namespace CytaDor
             {
                 //Edit Code Js to deserialize
                 string clientswithoutExport = sr.ReadToEnd().Replace("export const clients = ", "");
-                // Bare key names, matched with their colon, are wrapped in quotes so the JS object
-                // literal parses as JSON.
+                // Bare key names are wrapped in quotes so the JS object literal parses as JSON.
+                // Each is matched with its colon.
                 var cliensWithSub = clientswithoutExport.Replace("subdomain:", "\"subdomain\":").Replace("ip:", "\"ip\":").Replace("port:", "\"port\":").Replace("user:", "\"user\":").Replace("password:", "\"password\":");
                 string d = cliensWithSub.Replace(";", "");
                 
@@ -50,10 +50,15 @@ namespace CytaDor
                         }
                     }
 
-                    // Replaces every occurrence of the text that followed the first quote after
-                    // DATABASE_URL=, not just that value. If no line has DATABASE_URL=, index
-                    // stays 0 and the text before the first quote is replaced.
-                    final = item.Replace(splited[index], $"postgresql://{cli.user}:{cli.password}@{cli.ip}:{cli.port}/{cli.subdomain}?schema=public");
+                    // Replaces only the quoted value right after the first DATABASE_URL=; without
+                    // one, .env is left as it is and nothing is migrated.
+                    if (index == 0 || !("\n" + splited[index - 1]).EndsWith("\nDATABASE_URL="))
+                    {
+                        Console.WriteLine("DATABASE_URL=\"...\" não encontrada em .env");
+                        return;
+                    }
+                    splited[index] = $"postgresql://{cli.user}:{cli.password}@{cli.ip}:{cli.port}/{cli.subdomain}?schema=public";
+                    final = string.Join("\"", splited);
                 }
                
                 using(StreamWriter sw = new StreamWriter("./.env"))

@@ -38,6 +38,7 @@ namespace CytaDor.Tests
             Assert.Contains("Migrações Finalizadas", output);
             string env = File.ReadAllText(Path.Combine(dir, ".env"));
             Assert.StartsWith("PORT=3000\n", env);
+            Assert.Contains("DIRECT_URL=\"postgresql://postgres:postgres@localhost:5432/postgres?", env);
             Assert.Contains($"DATABASE_URL=\"postgresql://postgres:postgres@localhost:5432/{databases[1]}?schema=public\"", env);
             string[] names = Array.ConvertAll(databases, db => Run("psql", $"-XtAc \"SELECT migration_name FROM _prisma_migrations\" postgresql://postgres:postgres@localhost:5432/{db}", dir).Trim());
             Assert.NotEqual("", names[0]);
