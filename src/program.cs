@@ -50,8 +50,8 @@ namespace CytaDor
                         }
                     }
 
-                    // Replaces only the quoted value right after the first DATABASE_URL=; without
-                    // one, .env is left as it is and nothing is migrated.
+                    // Replaces only the quoted value after the first DATABASE_URL=; if that isn't a
+                    // DATABASE_URL="..." line, .env is left as it is and nothing is migrated.
                     if (index == 0 || !("\n" + splited[index - 1]).EndsWith("\nDATABASE_URL="))
                     {
                         Console.WriteLine("DATABASE_URL=\"...\" não encontrada em .env");
