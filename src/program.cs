@@ -23,12 +23,12 @@ namespace CytaDor
                 // Bare key names are wrapped in quotes so the JS object literal parses as JSON.
                 // Each is matched with its colon.
                 var cliensWithSub = clientswithoutExport.Replace("subdomain:", "\"subdomain\":").Replace("ip:", "\"ip\":").Replace("port:", "\"port\":").Replace("user:", "\"user\":").Replace("password:", "\"password\":");
-                string d = cliensWithSub.Replace(";", "");
+                string json = cliensWithSub.Replace(";", "");
                 
-                Console.WriteLine(d);
+                Console.WriteLine(json);
 
                 sr.ReadToEnd();
-                clientsFinal = JsonConvert.DeserializeObject<List<Client>>(d);
+                clientsFinal = JsonConvert.DeserializeObject<List<Client>>(json);
             }
 
             foreach (var cli in clientsFinal)
